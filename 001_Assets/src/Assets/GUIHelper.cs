@@ -136,6 +136,7 @@ public class GUIHelper : MonoBehaviour {
         else
         {
             guiAnimator.SetTrigger("startGame");
+            isTutorial = false;
         }
 		CM.GamePaused = CM.GameStopped = false;
 		CM.EmptyRoad ();

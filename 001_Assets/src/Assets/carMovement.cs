@@ -113,7 +113,7 @@ public class CarMovement : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		cars.ForEach (car => {
+		new List<Car> (cars).ForEach (car => {
 			car.car.Translate(0, 0, -Time.deltaTime * (speed + speedAdjustion));
 			if(car.car.position.z <= -112) {
 				if(car.car.position.z >= -113 && GM.isOpen[car.lane] == false) {
