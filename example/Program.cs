@@ -67,8 +67,7 @@ public static class Example
 		Console.WriteLine($"  score {sm.scoreTexts[0].text}  high score {sm.highScore[0].text}  audio {gui.audioBtn.sprite.name}");
 		Console.WriteLine("  gates " + string.Join(" ", Enumerable.Range(0, 4).Select(i => i + (gm.isOpen[i] ? " open" : " closed")
 			+ (gm.gateTails[i].GetComponent<Rigidbody>() ? " (tail thrown)" : ""))));
-		Console.WriteLine("  cars " + string.Join(", ", Player.objects.Where(o => o.name.EndsWith("(Clone)"))
-			.Select(o => "lane " + Mathf.RoundToInt((o.transform.position.x + 6) / 4) + " z " + o.transform.position.z.ToString("0.0"))));
+		Console.WriteLine("  cars " + string.Join(", ", Cars().Select(car => "lane " + Lane(car) + " z " + car.position.z.ToString("0.0"))));
 		Console.WriteLine($"  bird x {bird.transform.position.x:0.0} {(bird.GetComponent<Animator>().enabled ? "flying" : "shot")}"
 			+ $"  pulse {pulse.transform.localScale.x:0.00}");
 		Console.WriteLine("  shown " + string.Join(", ", new[] { gui.remove[0], gui.show[0], gui.waitFader, gui.noadBubble, gui.continueText, lb.lb, lb.fblogin }
@@ -77,6 +76,9 @@ public static class Example
 			+ $"  my rank {lb.MyRank.text}  facebook {lb.fbnameText.text}");
 		Console.WriteLine($"  buttons leaderboard {(lb.lbButton.interactable ? "on" : "off")}, ad {(gui.GetComponent<Button>().interactable ? "on" : "off")}");
 	}
+
+	public static Transform[] Cars() => Player.objects.Where(o => o.name.EndsWith("(Clone)")).Select(o => o.transform).ToArray();
+	public static int Lane(Transform car) => Mathf.RoundToInt((car.position.x + 6) / 4);
 
 	static GameObject Make(string name, float x = 0, float y = 0, float z = 0, bool active = true)
 	{

@@ -6,6 +6,7 @@ using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
+using static Example;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -42,8 +43,6 @@ public class JobTests : IDisposable
 
 	static T Find<T>() => Player.objects.SelectMany(o => o.GetComponents<T>()).First();
 	static GameObject Object(string name) => Player.objects.First(o => o.name == name);
-	static Transform[] Cars() => Player.objects.Where(o => o.name.EndsWith("(Clone)")).Select(o => o.transform).ToArray();
-	static int Lane(Transform car) => Mathf.RoundToInt((car.position.x + 6) / 4);
 
 	static void Until(Func<bool> done)
 	{
