@@ -146,6 +146,16 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
+	public void GameOverStopsTheGameWhenTheFacebookProfileCouldNotBeRead()
+	{
+		FB.account = "1003";
+		Do("press LBTray.LoginFB");
+		Crash();
+		Assert.True(Find<CarMovement>().GameStopped);
+		Assert.Empty(ScoreBoardService.saved);
+	}
+
+	[Fact]
 	public void BirdScores50OnlyAfterTheFirstTapAndComesBack()
 	{
 		var car = StartGame();
@@ -221,6 +231,9 @@ public class JobTests : IDisposable
 	public void FacebookLeaderboardFillsTheTopThreeAndMyRank()
 	{
 		Assert.Contains("loggedin False", log.ToString());
+		FB.account = "1003";
+		Assert.Contains("buttons leaderboard off", Do("press LBTray.LoginFB"));
+		Assert.False(LBTray.inProgress);
 		ScoreBoardService.saved.Add(new Game.Score { game = "Jammy Road", user = "1002", value = 30 });
 		ScoreBoardService.saved.Add(new Game.Score { game = "Jammy Road", user = "999", value = 20 });
 		FB.accounts["1002"] = "Bob";

@@ -106,13 +106,19 @@ public class LBTray : MonoBehaviour {
 			LBResult resultom = new LBResult();
 			inProgress = true;
 			FB.API ("/me", HttpMethod.GET, grdata => {
-				resultom.name = (string)grdata.ResultDictionary["name"];
-				resultom.id = (string)grdata.ResultDictionary["id"];
+				if (string.IsNullOrEmpty(grdata.Error) && grdata.ResultDictionary.ContainsKey("name")) {
+					resultom.name = (string)grdata.ResultDictionary["name"];
+					resultom.id = (string)grdata.ResultDictionary["id"];
+				}
 				inProgress = false;
 			});
 			while (inProgress)
 			{
 				yield return new WaitForSeconds(.1f);
+			}
+			if (resultom.id == string.Empty) {
+				lbButton.interactable = false;
+				yield break;
 			}
 			Debug.Log ("my name and id downloaded");
 			myLbData = resultom;
@@ -143,7 +149,7 @@ public class LBTray : MonoBehaviour {
 				}
 				else {
 					FB.API("/"+obj.id, HttpMethod.GET, grdata => {
-						if (string.IsNullOrEmpty(grdata.Error)) {
+						if (string.IsNullOrEmpty(grdata.Error) && grdata.ResultDictionary.ContainsKey("name")) {
 							obj.name = (string)grdata.ResultDictionary["name"];
 						}
 						else {
@@ -178,7 +184,7 @@ public class LBTray : MonoBehaviour {
 	}
 	
 	public void PostScore(double score) {
-		if (FB.IsLoggedIn) {
+		if (FB.IsLoggedIn && myLbData != null) {
 
 			scoreBoardService.SaveUserScore (gameName, myLbData.id, score, new saveScoreCallback ());
 		}
