@@ -53,7 +53,6 @@ public class LBTray : MonoBehaviour {
 			});
 		}
 		App42API.Initialize("YOUR_APP42_API_KEY", "YOUR_APP42_SECRET_KEY");
-		GameService gameService = App42API.BuildGameService();
 		scoreBoardService = App42API.BuildScoreBoardService();
 	}
 	void Start () {

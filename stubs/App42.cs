@@ -16,7 +16,6 @@ namespace com.shephertz.app42.paas.sdk.csharp
 	public static class App42API
 	{
 		public static void Initialize(string apiKey, string secretKey) { }
-		public static GameService BuildGameService() => new GameService();
 		public static ScoreBoardService BuildScoreBoardService() => new ScoreBoardService();
 	}
 
@@ -28,8 +27,6 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
 namespace com.shephertz.app42.paas.sdk.csharp.game
 {
-	public class GameService { }
-
 	public class Game
 	{
 		public string name;

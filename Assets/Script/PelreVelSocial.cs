@@ -31,7 +31,6 @@ public class PelreVelSocial : MonoBehaviour{
 
 	public static void PresentActivitySheetWithText(string message)
 	{
-		var pngdata = System.Text.Encoding.UTF8.GetBytes (message);//convert message into byte[]
 		if (!Application.isEditor) {
 			AndroidJavaClass cls = new AndroidJavaClass (CLASSNAME);
 			cls.CallStatic<string> ("presentActivitySheetWithString", message, "Test Title");
@@ -49,7 +48,6 @@ public class PelreVelSocial : MonoBehaviour{
 		tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		tex.Apply();
 
-		byte[] imgdata = tex.EncodeToPNG ();
 		PresentActivitySheetWithImageAndText (tex, "Play Jammy Road!", "Share");
 	}
 }
